@@ -1,0 +1,12 @@
+namespace PinballEditor
+{
+	/// <summary>
+	/// How a pick in the edit area is applied.
+	/// </summary>
+	public enum	PickMode
+	{
+		Find	= 0,
+		FindFromSelected,
+		Select
+	}
+}
