@@ -6,13 +6,6 @@ using System.Windows.Forms;
 
 namespace PinballEditor
 {
-	//======================================================
-	/// <summary>
-	/// The delegate for the RowDrag event.
-	/// </summary>
-	//------------------------------------------------------
-	public delegate void RowDragEvent(object sender,EventArgs e);
-
 	/// <summary>
 	/// A ListView with reorderable rows by drag and drop.
 	/// </summary>

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Xml;
-using PinballEditor.AttrEditor;
 
 namespace PinballEditor
 {

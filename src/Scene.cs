@@ -275,6 +275,29 @@ namespace PinballEditor
 			return true;
 		}
 
+		/// <summary>
+		/// Updates each object, then joins their boxes and the link positions into the scene's box.
+		/// </summary>
+		public void Update()
+		{
+			bool first = true;
+			foreach( SceneObject obj in objects )
+			{
+				obj.Update();
+				m_bbox = first ? obj.BoundingBox : RectangleF.Union( m_bbox, obj.BoundingBox );
+				first = false;
+			}
+			foreach( SceneLink link in links )
+			{
+				RectangleF r = new RectangleF( link.Position, SizeF.Empty );
+				m_bbox = first ? r : RectangleF.Union( m_bbox, r );
+				first = false;
+			}
+
+			if( first )
+				m_bbox = RectangleF.Empty;
+		}
+
 		public void ClearSelections()
 		{
 			foreach( SceneObject obj in objects )

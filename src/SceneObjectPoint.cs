@@ -17,5 +17,10 @@ namespace PinballEditor
 		public SceneObjectPoint(PointF pt) : this(pt.X, pt.Y)
 		{
 		}
+
+		public SceneObjectPoint(float x, float y)
+		{
+			pos = new PointF(x, y);
+		}
 	}
 }

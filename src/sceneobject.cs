@@ -640,6 +640,35 @@ namespace PinballEditor
 			Changed = true;
 		}
 
+		/// <summary>
+		/// Recomputes the bounding box from the points and the rectangles the loaded images are
+		/// drawn in, placed as EditAreaControl.DrawImage places them.
+		/// </summary>
+		public void Update()
+		{
+			bool first = true;
+			foreach (SceneObjectPoint p in points)
+			{
+				RectangleF r = new RectangleF(p.pos, SizeF.Empty);
+				m_bbox = first ? r : RectangleF.Union(m_bbox, r);
+				first = false;
+			}
+
+			foreach (Image img in new Image[] { image, altimage })
+			{
+				if (img == null)
+					continue;
+				float w = img.Width * m_img_scale;
+				float h = img.Height * m_img_scale;
+				RectangleF r = new RectangleF(m_center.X + m_img_pos_x - w / 2, m_center.Y + m_img_pos_y - h / 2, w, h);
+				m_bbox = first ? r : RectangleF.Union(m_bbox, r);
+				first = false;
+			}
+
+			if (first)
+				m_bbox = RectangleF.Empty;
+		}
+
 		public override string ToString()
 		{
 			return name;
