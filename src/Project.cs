@@ -80,11 +80,12 @@ namespace PinballEditor
         {
             Clear ();
             
-            // This return is outside the try, so the finally never runs and Changed stays true
-            // from Clear.
+            // This return is outside the try, so the finally does not run: a missing file leaves
+            // the project unchanged here, as a loaded one is.
             if (!File.Exists ("Project.xml")) {
             
                 Console.WriteLine ("The project file is not found!");
+                Changed = false;
                 return ;
                 
             }
@@ -184,7 +185,7 @@ namespace PinballEditor
                 return true;
             }
             catch (Exception ex) {
-                Console.WriteLine ("Error loading the project:\n" + ex);
+                Console.WriteLine ("Error saving the project:\n" + ex);
                 return false;
             }
         }

@@ -877,6 +877,7 @@ namespace PinballEditor
                     _new_obj.name = n_name + suffixer.ToString();
                 } while ( m_scene.GetObject(_new_obj.name) != null );
                 m_scene.objects.Add(_new_obj);
+                m_scene.Changed = true;
                 n_item = new ListViewItem(_new_obj.ToString());
                 n_item.Tag = _new_obj;
                 // Clones are marked selected as they are added, so after cloning only the new
