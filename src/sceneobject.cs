@@ -638,6 +638,7 @@ namespace PinballEditor
 				ReversePoints();
 
 			Changed = true;
+			Update();
 		}
 
 		/// <summary>
