@@ -234,6 +234,7 @@ namespace PinballEditor
 
 			// get the rows to reorder
 			ArrayList rows = new ArrayList(SelectedItems.Count);
+			ArrayList sel_rows = new ArrayList(SelectedItems);
 			foreach(ListViewItem item in SelectedItems)
 				rows.Add(item.Clone());
 
@@ -245,7 +246,7 @@ namespace PinballEditor
 			}
 
 			// remove the original rows
-			foreach(ListViewItem item in SelectedItems)
+			foreach(ListViewItem item in sel_rows)
 				Items.Remove(item);
 
 			// notify clients

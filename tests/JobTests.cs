@@ -326,14 +326,23 @@ namespace PinballEditor.Tests
 				Assert.Equal(4, list.Items.Count);
 				Assert.True(project.Changed);
 
-				// Dragging rows makes the list order the scene's draw and export order.
-				ListViewItem first = list.Items[0];
-				list.Items.RemoveAt(0);
-				list.Items.Add(first);
-				Ui.Call(editor, "listViewObjects_RowsDragged", list, EventArgs.Empty);
-				Assert.Equal(list.Items.Cast<ListViewItem>().Select(i => i.Tag), scene.objects.Cast<object>());
-				Assert.Same(first.Tag, scene.objects[3]);
+				// Dropping a row on another moves it there: up before the target, down after it.
+				// The list order becomes the scene's draw and export order.
+				object[] tags = list.Items.Cast<ListViewItem>().Select(i => i.Tag).ToArray();
+				Drop(list, 3, 0);
+				Assert.Equal(new[] { tags[3], tags[0], tags[1], tags[2] }, scene.objects.Cast<object>());
+				Drop(list, 0, 2);
+				Assert.Equal(new[] { tags[0], tags[1], tags[3], tags[2] }, scene.objects.Cast<object>());
+				Assert.Equal(scene.objects.Cast<object>(), list.Items.Cast<ListViewItem>().Select(i => i.Tag));
 			}
+		}
+
+		private static void Drop(ListView list, int row, int target)
+		{
+			list.SelectedItems.Clear();
+			list.Items[row].Selected = true;
+			Point at = list.PointToScreen(list.Items[target].Bounds.Location + new Size(4, 4));
+			Ui.Call(list, "OnDragDrop", new DragEventArgs(null, 0, at.X, at.Y, DragDropEffects.Move, DragDropEffects.Move));
 		}
 
 		private static void Answer(float value, string button)
