@@ -325,7 +325,7 @@ namespace PinballEditor
             // 
             this.buttonNewLink.Location = new System.Drawing.Point(8, 8);
             this.buttonNewLink.Name = "buttonNewLink";
-            this.buttonNewLink.Size = new System.Drawing.Size(72, 16);
+            this.buttonNewLink.Size = new System.Drawing.Size(72, 24);
             this.buttonNewLink.TabIndex = 0;
             this.buttonNewLink.Text = "New link";
             this.buttonNewLink.Click += new System.EventHandler(this.buttonNewLink_Click);
