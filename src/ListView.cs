@@ -248,6 +248,9 @@ namespace PinballEditor
 			// remove the original rows
 			foreach(ListViewItem item in sel_rows)
 				Items.Remove(item);
+			// put each original back in place of its copy, so the rows the user pressed stay in the list
+			for(int i=0;i<rows.Count;i++)
+				Items[((ListViewItem)rows[i]).Index] = (ListViewItem)sel_rows[i];
 
 			// notify clients
 			if(RowsDragged != null)

@@ -329,8 +329,10 @@ namespace PinballEditor.Tests
 				// Dropping a row on another moves it there: up before the target, down after it.
 				// The list order becomes the scene's draw and export order.
 				object[] tags = list.Items.Cast<ListViewItem>().Select(i => i.Tag).ToArray();
+				ListViewItem dragged = list.Items[3];
 				Drop(list, 3, 0);
 				Assert.Equal(new[] { tags[3], tags[0], tags[1], tags[2] }, scene.objects.Cast<object>());
+				Assert.Same(dragged, list.Items[0]);
 				Drop(list, 0, 2);
 				Assert.Equal(new[] { tags[0], tags[1], tags[3], tags[2] }, scene.objects.Cast<object>());
 				Assert.Equal(scene.objects.Cast<object>(), list.Items.Cast<ListViewItem>().Select(i => i.Tag));
