@@ -258,6 +258,9 @@ namespace PinballEditor
 		private void menuItemSceneDelete_Click( object sender, System.EventArgs e )
 		{
 			int i = tabControlMain.SelectedIndex;
+			// With no scene left there is no tab, and the menu has nothing to act on.
+			if( tabControlMain.TabCount == 0 )
+				return;
 			Scene scene = (Scene)m_project.scenes[i];
 
 			// The default button is No (Button2), so pressing Enter keeps the scene.
@@ -282,11 +285,14 @@ namespace PinballEditor
 		private void menuItemSceneRename_Click( object sender, System.EventArgs e )
 		{
 			int i = tabControlMain.SelectedIndex;
+			if( tabControlMain.TabCount == 0 )
+				return;
 			Scene scene = (Scene)m_project.scenes[i];
 			string new_name = RenameSceneDialog.Show( this, scene.name );
 
-			// A null name means the rename dialog was dismissed, and nothing changes.
-			if( new_name == null )
+			// A null name means the rename dialog was dismissed, and a kept name needs no rename;
+			// either way nothing changes.
+			if( new_name == null || new_name == scene.name )
 				return;
 
 			if( m_project.GetScene( new_name ) != null )
@@ -392,20 +398,25 @@ namespace PinballEditor
 		{
 			Form form = new CollisionGroupEditorForm( m_project );
 			form.ShowDialog( this );
+			form.Dispose();
 		}
 
 		private void menuItemSceneProperties_Click( object sender, System.EventArgs e )
 		{
 			int i = tabControlMain.SelectedIndex;
+			if( tabControlMain.TabCount == 0 )
+				return;
 			Scene scene = (Scene)m_project.scenes[i];
 			Form form = new ScenePropertiesDialog( scene );
 			form.ShowDialog( this );
+			form.Dispose();
 		}
 
 		private void menuItemProjectProperties_Click( object sender, System.EventArgs e )
 		{
 			Form form = new ScenePropertiesDialog( m_project );
 			form.ShowDialog( this );
+			form.Dispose();
 		}
 	}
 }

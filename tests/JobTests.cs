@@ -214,6 +214,11 @@ namespace PinballEditor.Tests
 			using (TempProject tp = new TempProject())
 			using (MainForm main = new MainForm())
 			{
+				// With no scene, the tab menu's items have no tab to act on and do nothing.
+				Ui.Click(main, "menuItemSceneRename_Click");
+				Ui.Click(main, "menuItemSceneDelete_Click");
+				Ui.Click(main, "menuItemSceneProperties_Click");
+
 				Ui.Click(main, "menuItemAddScene_Click");
 				Ui.Click(main, "menuItemAddScene_Click");
 				TabControl tabs = Ui.Get<TabControl>(main, "tabControlMain");
