@@ -112,6 +112,7 @@ namespace PinballEditor
                 BWChar bch = GetFontChar(font, c);
                 chars[bch.ch] = bch;
             }
+            font.Dispose();
         }
 
         /// <summary>
@@ -125,6 +126,8 @@ namespace PinballEditor
 
             g.FillRectangle(System.Drawing.Brushes.Black, 0, 0, img.Width, img.Height);
             g.DrawString("" + ch, f, System.Drawing.Brushes.White, PointF.Empty, format);
+            format.Dispose();
+            g.Dispose();
 
             // find the bounds of the drawn pixels
             int minx = -1;
@@ -162,6 +165,7 @@ namespace PinballEditor
                     bch.data[xx + yy * w] = col.R > 128;
                 }
             }
+            img.Dispose();
             
             return bch;
         }

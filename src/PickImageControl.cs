@@ -114,6 +114,8 @@ namespace PinballEditor
             int ind = listBoxImages.SelectedIndex;
             m_sel_value = (ind == 0 ? "" : (string) listBoxImages.Items[ind]);
             
+            if (m_show_img != null)
+                m_show_img.Dispose ();
             m_show_img = null;
             if (ind > 0) {
                 try {
@@ -157,7 +159,7 @@ namespace PinballEditor
             int x = 5, y = 5;
             g.DrawString ("Width: " + strw, Font, Brushes.Black, x, y); y += 15;
             g.DrawString ("Height: " + strh, Font, Brushes.Black, x, y); y += 15;
-            Pen bl_p = new Pen (Brushes.Black, 1);
+            Pen bl_p = Pens.Black;
             g.DrawRectangle (bl_p, x - 1, y - 1, w + 2, h + 2);
             
             if (m_show_img != null) {
@@ -165,7 +167,7 @@ namespace PinballEditor
                 Rectangle src_rect = new Rectangle (0, 0, rw, rh);
                 g.DrawImage (m_show_img, dest_rect, src_rect, GraphicsUnit.Pixel);
             } else {
-                Pen red_p = new Pen (Brushes.Red);
+                Pen red_p = Pens.Red;
                 g.FillRectangle (Brushes.Black, x, y, w, h);
                 g.DrawLine (red_p, x, y, x + w - 1, y + h - 1);
                 g.DrawLine (red_p, x, y + h - 1, x + w - 1, y);

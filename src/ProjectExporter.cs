@@ -98,7 +98,9 @@ namespace PinballEditor
 					Pen p = new Pen( Brushes.Red, 3.0f );
 					g.FillRectangle( Brushes.Black, 0, 0, b.Width, b.Height );
 					g.DrawLine( p, 0, 0, b.Width, b.Height );
-					g.DrawLine( p, b.Width, b.Height, 0, 0 );
+					g.DrawLine( p, b.Width, 0, 0, b.Height );
+					p.Dispose();
+					g.Dispose();
 				}
 
 				int w = b.Width, h = b.Height;
@@ -121,6 +123,7 @@ namespace PinballEditor
 						m_out.Write( c.A );
 					}
 				}
+				b.Dispose();
 			}
 		}
 

@@ -270,7 +270,7 @@ namespace PinballEditor {
 			}
 
 			if(m_drag_mode == DragMode.DrawSelect) {
-				Pen p = new Pen(new SolidBrush(Color.FromArgb(100, 0, 255, 0)));
+				Pen p = new Pen(Color.FromArgb(100, 0, 255, 0));
 				int x0 = Math.Min(m_selarea_start_x, m_selarea_end_x);
 				int y0 = Math.Min(m_selarea_start_y, m_selarea_end_y);
 				int x1 = Math.Max(m_selarea_start_x, m_selarea_end_x);
@@ -278,6 +278,7 @@ namespace PinballEditor {
 
 				// The +1 makes a zero-size drag still draw a visible one-pixel box.
 				g.DrawRectangle(p, x0, y0, x1-x0+1, y1-y0+1);
+				p.Dispose();
 			}
 
 		}
@@ -365,6 +366,8 @@ namespace PinballEditor {
 				g.DrawLine(p, m_temp_points[1], m_temp_p1);
 				g.DrawLine(p, m_temp_p1, m_temp_points[2]);
 				g.DrawLine(p, m_temp_points[2], m_temp_points[0]);
+				p.Dispose();
+				b.Dispose();
 				
 			}
 
@@ -502,7 +505,7 @@ namespace PinballEditor {
 			Color edit_line_color = link.is_selected ? Color.FromArgb(alpha_value, 255, 0, 0) :
 				Color.FromArgb(alpha_value, 100, 100, 155);
 
-			Pen edit_line_pen = new Pen(new SolidBrush(edit_line_color), 1F);
+			Pen edit_line_pen = new Pen(edit_line_color, 1F);
 
 			float link_handle_size = 10f;
 			float link_half_handle_size = link_handle_size / 2;
@@ -519,6 +522,7 @@ namespace PinballEditor {
 			g.DrawLine(edit_line_pen, 
 				point.X, point.Y - link_half_handle_size,
 				point.X, point.Y + link_half_handle_size);
+			edit_line_pen.Dispose();
 		}
 		#endregion
 
