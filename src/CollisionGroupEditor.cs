@@ -103,7 +103,7 @@ namespace PinballEditor
 				Project		proj = so.owner.owner;
 
 				// The value is treated as a list index into col_groups, not as an id.
-				CollisionGroup	cg = (CollisionGroup) proj.col_groups[(int) value];
+				CollisionGroup	cg = proj.col_groups[(int) value];
 
 				return cg.name;
 			}

@@ -82,7 +82,7 @@ namespace PinballEditor
             
             // This return is outside the try, so the finally does not run: a missing file leaves
             // the project unchanged here, as a loaded one is.
-            if (!File.Exists ("Project.xml")) {
+            if (!File.Exists (FILENAME)) {
             
                 Console.WriteLine ("The project file is not found!");
                 Changed = false;
@@ -93,7 +93,7 @@ namespace PinballEditor
             try
             {
                 XmlDocument doc = new XmlDocument ();
-                doc.Load ("Project.xml");
+                doc.Load (FILENAME);
                 
                 XmlElement p = doc.DocumentElement;
                 
@@ -180,7 +180,7 @@ namespace PinballEditor
                 
                 // Changed is cleared only once the file is written. On an exception it keeps its
                 // value and false is returned.
-                doc.Save ("Project.xml");
+                doc.Save (FILENAME);
                 Changed = false;
                 return true;
             }

@@ -139,18 +139,13 @@ namespace PinballEditor
 				byte[] bits = new byte[0];
 				try
 				{
-					var fs = new FileStream( filename, FileMode.Open, FileAccess.Read );
-					try
+					using( var fs = new FileStream( filename, FileMode.Open, FileAccess.Read ) )
 					{
 						bits = new byte[fs.Length];
 						// Read may return fewer bytes than asked, so reading repeats until the
 						// buffer is full.
 						for( int off = 0; off < bits.Length; off += fs.Read(bits,off,bits.Length-off) )
 							;
-					}
-					finally
-					{
-						if( fs != null ) ( (IDisposable)fs ).Dispose();
 					}
 				}
 				catch( Exception )
@@ -161,7 +156,7 @@ namespace PinballEditor
 
 				WriteString( Path.GetFileName( filename ) );
 				// Sound lengths use an Int32 prefix, unlike the UInt16 counts elsewhere.
-				m_out.Write( (Int32)(bits.Length) );
+				m_out.Write( bits.Length );
 				m_out.Write( bits );
 			}
 		}

@@ -122,8 +122,7 @@ namespace PinballEditor
 				}
 			}
 
-			StandardValuesCollection	s = new StandardValuesCollection(values);
-			return s;
+			return new StandardValuesCollection(values);
 		}
 	}
 }

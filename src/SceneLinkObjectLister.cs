@@ -32,8 +32,7 @@ namespace PinballEditor
                 }
             }
         
-            StandardValuesCollection coll = new StandardValuesCollection(data);
-            return coll;
+            return new StandardValuesCollection(data);
         }
 
 
