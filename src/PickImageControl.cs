@@ -13,7 +13,7 @@ namespace PinballEditor
         
 		private System.Windows.Forms.ListBox listBoxImages;
         private System.Windows.Forms.Splitter splitter;
-        private System.Windows.Forms.Panel panelLeft;
+        private System.Windows.Forms.Panel panelPreview;
         private string m_sel_value;
         private System.Drawing.Image m_show_img;
     
@@ -66,7 +66,7 @@ namespace PinballEditor
 		{
 			this.listBoxImages = new System.Windows.Forms.ListBox();
             this.splitter = new System.Windows.Forms.Splitter();
-            this.panelLeft = new System.Windows.Forms.Panel();
+            this.panelPreview = new System.Windows.Forms.Panel();
 			this.SuspendLayout();
             
 			// 
@@ -88,19 +88,19 @@ namespace PinballEditor
             this.splitter.TabStop = false;
             
             // 
-            // panelLeft
+            // panelPreview
             // 
-            this.panelLeft.BackColor = System.Drawing.SystemColors.ControlDark;
-            this.panelLeft.Dock = System.Windows.Forms.DockStyle.Right;
-            this.panelLeft.Location = new System.Drawing.Point (171, 0);
-            this.panelLeft.Name = "panelLeft";
-            this.panelLeft.Size = new System.Drawing.Size (117, 144);
-            this.panelLeft.TabIndex = 2;
-            this.panelLeft.Paint += new System.Windows.Forms.PaintEventHandler (this.panelLeft_Paint);
+            this.panelPreview.BackColor = System.Drawing.SystemColors.ControlDark;
+            this.panelPreview.Dock = System.Windows.Forms.DockStyle.Right;
+            this.panelPreview.Location = new System.Drawing.Point (171, 0);
+            this.panelPreview.Name = "panelPreview";
+            this.panelPreview.Size = new System.Drawing.Size (117, 144);
+            this.panelPreview.TabIndex = 2;
+            this.panelPreview.Paint += new System.Windows.Forms.PaintEventHandler (this.panelPreview_Paint);
 			// 
 			// PickImageControl
 			// 
-            this.Controls.Add (this.panelLeft);
+            this.Controls.Add (this.panelPreview);
             this.Controls.Add (this.splitter);
 			this.Controls.Add(this.listBoxImages);
 			this.Name = "PickImageControl";
@@ -127,16 +127,14 @@ namespace PinballEditor
                 }
             }
             
-            panelLeft.Invalidate ();
+            panelPreview.Invalidate ();
         }
         
-        private void panelLeft_Paint (object sender, PaintEventArgs e)
+        private void panelPreview_Paint (object sender, PaintEventArgs e)
         {
             Graphics g = e.Graphics;
             
-            int panw = panelLeft.Width, panh = panelLeft.Height;
-            
-            int w = panw - 10;
+            int w = panelPreview.Width - 10;
             // With no image, the frame is a square as wide as the panel minus the 5 px margins on
             // each side.
             int rw = (m_show_img == null ? w : m_show_img.Width);
@@ -149,7 +147,7 @@ namespace PinballEditor
             // the aspect ratio: a 200x100 image in the 117 px panel gives w=107, h=53.
             if (w > rw)
                 w = rw;
-            float zy = (float) rh / (float) rw;
+            float zy = (float) rh / rw;
             int h = (int) (w * zy);
             
             string strw = (m_show_img == null ? "<no image>" : "" + rw);
@@ -159,18 +157,16 @@ namespace PinballEditor
             int x = 5, y = 5;
             g.DrawString ("Width: " + strw, Font, Brushes.Black, x, y); y += 15;
             g.DrawString ("Height: " + strh, Font, Brushes.Black, x, y); y += 15;
-            Pen bl_p = Pens.Black;
-            g.DrawRectangle (bl_p, x - 1, y - 1, w + 2, h + 2);
+            g.DrawRectangle (Pens.Black, x - 1, y - 1, w + 2, h + 2);
             
             if (m_show_img != null) {
                 Rectangle dest_rect = new Rectangle (x, y, w, h);
                 Rectangle src_rect = new Rectangle (0, 0, rw, rh);
                 g.DrawImage (m_show_img, dest_rect, src_rect, GraphicsUnit.Pixel);
             } else {
-                Pen red_p = Pens.Red;
                 g.FillRectangle (Brushes.Black, x, y, w, h);
-                g.DrawLine (red_p, x, y, x + w - 1, y + h - 1);
-                g.DrawLine (red_p, x, y + h - 1, x + w - 1, y);
+                g.DrawLine (Pens.Red, x, y, x + w - 1, y + h - 1);
+                g.DrawLine (Pens.Red, x, y + h - 1, x + w - 1, y);
             }
         }
 	}

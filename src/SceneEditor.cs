@@ -859,31 +859,31 @@ namespace PinballEditor
                 objs.Add(item.Tag);
                 item.Selected = false;
             }
-            SceneObject _new_obj;
-            string n_name;
-            int suffixer;
-            ListViewItem n_item;
+            SceneObject new_obj;
+            string base_name;
+            int suffix;
+            ListViewItem new_item;
             // Add clones to the scene and the list view
             foreach ( SceneObject obj in objs )
             {
-                _new_obj = new SceneObject(obj);
+                new_obj = new SceneObject(obj);
                 // The suffix starts at 1 and increases until the name is unused. For example,
                 // "Wall" becomes "WallClone1", or "WallClone2" if "WallClone1" already exists.
-                n_name = _new_obj.name + "Clone";
-                suffixer = 0;
+                base_name = new_obj.name + "Clone";
+                suffix = 0;
                 do
                 {
-                    ++suffixer;
-                    _new_obj.name = n_name + suffixer.ToString();
-                } while ( m_scene.GetObject(_new_obj.name) != null );
-                m_scene.objects.Add(_new_obj);
+                    ++suffix;
+                    new_obj.name = base_name + suffix.ToString();
+                } while ( m_scene.GetObject(new_obj.name) != null );
+                m_scene.objects.Add(new_obj);
                 m_scene.Changed = true;
-                n_item = new ListViewItem(_new_obj.ToString());
-                n_item.Tag = _new_obj;
+                new_item = new ListViewItem(new_obj.ToString());
+                new_item.Tag = new_obj;
                 // Clones are marked selected as they are added, so after cloning only the new
                 // copies are selected.
-                n_item.Selected = true;
-                listViewObjects.Items.Add(n_item);
+                new_item.Selected = true;
+                listViewObjects.Items.Add(new_item);
             }
             listViewObjects.Update();
         }
@@ -940,7 +940,7 @@ namespace PinballEditor
             foreach ( ListViewItem item in listViewObjects.SelectedItems )
             {
                 obj = (SceneObject) item.Tag;
-                obj.TranformAroundCenter(m);
+                obj.TransformAroundCenter(m);
             }
             editAreaControl.Invalidate();
         }
@@ -1000,7 +1000,7 @@ namespace PinballEditor
             foreach ( ListViewItem item in listViewObjects.SelectedItems )
             {
                 obj = (SceneObject) item.Tag;
-                obj.TranformAroundCenter(m);
+                obj.TransformAroundCenter(m);
             }
             editAreaControl.Invalidate();
         }

@@ -58,28 +58,28 @@ namespace PinballEditor
 		/// Missing attributes come back as empty strings, and a missing position element gives
 		/// PointF.Empty.
 		/// </summary>
-		public void	Load(XmlElement scene_node)
+		public void	Load(XmlElement link_node)
 		{
-			name = Util.GetAttr(scene_node, "name");
-			m_link_1 = Util.GetAttr(scene_node, "link_1");
-			m_link_2 = Util.GetAttr(scene_node, "link_2");
+			name = Util.GetAttr(link_node, "name");
+			m_link_1 = Util.GetAttr(link_node, "link_1");
+			m_link_2 = Util.GetAttr(link_node, "link_2");
 			// Load writes the fields directly, so reading a file does not mark the scene as
 			// changed.
-			m_pos = Util.ParsePointF(scene_node["position"]);
+			m_pos = Util.ParsePointF(link_node["position"]);
 		}
 
-		public void	Save(XmlElement scene_node)
+		public void	Save(XmlElement link_node)
 		{
-			scene_node.SetAttribute("name",	name);
-			scene_node.SetAttribute("link_1",		m_link_1);
-			scene_node.SetAttribute("link_2",		m_link_2);
+			link_node.SetAttribute("name",	name);
+			link_node.SetAttribute("link_1",		m_link_1);
+			link_node.SetAttribute("link_2",		m_link_2);
 
-			XmlElement	e = scene_node.OwnerDocument.CreateElement("position");
+			XmlElement	e = link_node.OwnerDocument.CreateElement("position");
 			// These coordinates are written with the current culture, which can produce a comma
 			// decimal separator; Util.ParseFloat turns commas back into dots when reading.
 			e.SetAttribute("x", "" + m_pos.X);
 			e.SetAttribute("y", "" + m_pos.Y);
-			scene_node.AppendChild(e);
+			link_node.AppendChild(e);
 		}
 
 		public override string	ToString()

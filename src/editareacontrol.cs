@@ -357,14 +357,14 @@ namespace PinballEditor {
 				g.DrawImage(img, m_temp_points);
 			} else {
 				// Draw the rectangular bounding box
-				PointF m_temp_p1 = MathUtil.Add(m_temp_points[2], side0);
+				PointF bottom_right = MathUtil.Add(m_temp_points[2], side0);
 
 				Brush b = new SolidBrush(Color.FromArgb(100, 255, 255, 255));
 				Pen p = new Pen(b);
 
 				g.DrawLine(p, m_temp_points[0], m_temp_points[1]);
-				g.DrawLine(p, m_temp_points[1], m_temp_p1);
-				g.DrawLine(p, m_temp_p1, m_temp_points[2]);
+				g.DrawLine(p, m_temp_points[1], bottom_right);
+				g.DrawLine(p, bottom_right, m_temp_points[2]);
 				g.DrawLine(p, m_temp_points[2], m_temp_points[0]);
 				p.Dispose();
 				b.Dispose();
@@ -458,17 +458,17 @@ namespace PinballEditor {
 
 				// Draw the inside/outside marker thing
 				if(outline_handle_size > 0f) {
-					// mid_pt is half of the edge vector; adding it to p0 gives the edge midpoint,
+					// half_edge is half of the edge vector; adding it to p0 gives the edge midpoint,
 					// and its rotation by 90 degrees, (-y, x), gives the direction of the tick.
-					PointF mid_pt = MathUtil.Scale(MathUtil.Sub(p1.pos, p0.pos), 0.5f);
-					PointF normal_pt = MathUtil.Add(p0.pos, mid_pt);
+					PointF half_edge = MathUtil.Scale(MathUtil.Sub(p1.pos, p0.pos), 0.5f);
+					PointF edge_mid = MathUtil.Add(p0.pos, half_edge);
 
-					mid_pt = MathUtil.Normalize(mid_pt);
-					PointF p = MathUtil.Scale(new PointF(-mid_pt.Y, mid_pt.X), outline_handle_size);
+					half_edge = MathUtil.Normalize(half_edge);
+					PointF p = MathUtil.Scale(new PointF(-half_edge.Y, half_edge.X), outline_handle_size);
 
-					PointF p2 = MathUtil.Add(normal_pt, p);
+					PointF p2 = MathUtil.Add(edge_mid, p);
 
-					g.DrawLine(edit_line_pen, normal_pt, p2);
+					g.DrawLine(edit_line_pen, edge_mid, p2);
 				}
 			}
 
@@ -482,11 +482,11 @@ namespace PinballEditor {
 
 			// Draw the center handle
 			g.DrawLine(cross_point_pen, 
-				outline_point.X - cross_point_size_y, outline_point.Y,
-				outline_point.X + cross_point_size_y, outline_point.Y);
+				outline_point.X - cross_point_size_x, outline_point.Y,
+				outline_point.X + cross_point_size_x, outline_point.Y);
 			g.DrawLine(cross_point_pen,
-				outline_point.X, outline_point.Y - cross_point_size_x,
-				outline_point.X, outline_point.Y + cross_point_size_x);
+				outline_point.X, outline_point.Y - cross_point_size_y,
+				outline_point.X, outline_point.Y + cross_point_size_y);
 			
 		}
 

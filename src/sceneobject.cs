@@ -17,15 +17,15 @@ namespace PinballEditor
 		/// </summary>
 		public Scene owner;
 
-		private string m_prv_name = "";
+		private string m_name = "";
 		[Browsable(false)]
 		public string name
 		{
-			get { return m_prv_name; }
+			get { return m_name; }
 			set 
 			{ 
 				Debug.Assert(value != null && value != "");
-				m_prv_name = value; 
+				m_name = value; 
 			}
 		}
 
@@ -325,20 +325,20 @@ namespace PinballEditor
 		/// through their setters, which load the files and mark the scene changed. A missing or
 		/// unknown type attribute makes Enum.Parse throw.
 		/// </summary>
-		public void Load(XmlElement scene_node)
+		public void Load(XmlElement obj_node)
 		{
-			name = Util.GetAttr(scene_node, "name");
-			m_game_id = Util.GetAttr(scene_node, "game_id");
-			m_weight = Util.GetFloatAttr(scene_node, "weight");
-			m_type = (SceneObjectType)Enum.Parse(typeof(SceneObjectType), scene_node.GetAttribute("type"), true);
-			m_col_group = Util.GetIntAttr(scene_node, "col_group");
-			m_no_other_force = (Util.GetIntAttr(scene_node, "no_other_force") != 0);
+			name = Util.GetAttr(obj_node, "name");
+			m_game_id = Util.GetAttr(obj_node, "game_id");
+			m_weight = Util.GetFloatAttr(obj_node, "weight");
+			m_type = (SceneObjectType)Enum.Parse(typeof(SceneObjectType), obj_node.GetAttribute("type"), true);
+			m_col_group = Util.GetIntAttr(obj_node, "col_group");
+			m_no_other_force = (Util.GetIntAttr(obj_node, "no_other_force") != 0);
 
-			XmlElement link_node = scene_node["link"];
+			XmlElement link_node = obj_node["link"];
 			if (link_node != null)
 				m_link_object = Util.GetAttr(link_node, "to");
 
-			XmlElement img_node = scene_node["image"];
+			XmlElement img_node = obj_node["image"];
 			if (img_node != null)
 			{
 				this.ImageName = Util.GetAttr(img_node, "filename");
@@ -350,10 +350,10 @@ namespace PinballEditor
 				this.ImagePosY = Util.GetFloatAttr(img_node, "pos_y");
 			}
 
-			m_center = Util.ParsePointF(scene_node["center"]);
+			m_center = Util.ParsePointF(obj_node["center"]);
 			// Cleared so a reload replaces the outline instead of appending to it.
 			points.Clear();
-			XmlElement pointsNode = scene_node["points"];
+			XmlElement pointsNode = obj_node["points"];
 			foreach (XmlElement pointNode in pointsNode.SelectNodes("point"))
 			{			
 				SceneObjectPoint p = new SceneObjectPoint();
@@ -368,20 +368,20 @@ namespace PinballEditor
 		/// The link and image elements are always written, even when empty. Points keep their list
 		/// order, which carries the polygon's winding.
 		/// </summary>
-		public void Save(XmlElement scene_node)
+		public void Save(XmlElement obj_node)
 		{
-			scene_node.SetAttribute("name", name);
-			scene_node.SetAttribute("game_id", m_game_id);
-			scene_node.SetAttribute("weight", m_weight.ToString());
-			scene_node.SetAttribute("type", m_type.ToString());
-			scene_node.SetAttribute("col_group", "" + m_col_group);
-			scene_node.SetAttribute("no_other_force", m_no_other_force?"1":"0");
+			obj_node.SetAttribute("name", name);
+			obj_node.SetAttribute("game_id", m_game_id);
+			obj_node.SetAttribute("weight", m_weight.ToString());
+			obj_node.SetAttribute("type", m_type.ToString());
+			obj_node.SetAttribute("col_group", "" + m_col_group);
+			obj_node.SetAttribute("no_other_force", m_no_other_force?"1":"0");
 
-			XmlElement link_node = scene_node.OwnerDocument.CreateElement("link");
+			XmlElement link_node = obj_node.OwnerDocument.CreateElement("link");
 			link_node.SetAttribute("to", m_link_object);
-			scene_node.AppendChild(link_node);
+			obj_node.AppendChild(link_node);
 			
-			XmlElement img_node = scene_node.OwnerDocument.CreateElement("image");
+			XmlElement img_node = obj_node.OwnerDocument.CreateElement("image");
 			img_node.SetAttribute("filename", m_img_name);
 			img_node.SetAttribute("altname", m_img_altname);
 			img_node.SetAttribute("layer", "" + m_img_layer);
@@ -389,19 +389,19 @@ namespace PinballEditor
 			img_node.SetAttribute("scale", "" + m_img_scale);
 			img_node.SetAttribute("pos_x", "" + m_img_pos_x);
 			img_node.SetAttribute("pos_y", "" + m_img_pos_y);
-			scene_node.AppendChild(img_node);
+			obj_node.AppendChild(img_node);
 
-			XmlElement centerNode = scene_node.OwnerDocument.CreateElement("center");
+			XmlElement centerNode = obj_node.OwnerDocument.CreateElement("center");
 			centerNode.SetAttribute("x", "" + m_center.X);
 			centerNode.SetAttribute("y", "" + m_center.Y);
-			scene_node.AppendChild(centerNode);
+			obj_node.AppendChild(centerNode);
 			
-			XmlElement pointsNode = scene_node.OwnerDocument.CreateElement("points");
-			scene_node.AppendChild(pointsNode);
+			XmlElement pointsNode = obj_node.OwnerDocument.CreateElement("points");
+			obj_node.AppendChild(pointsNode);
 
 			foreach (SceneObjectPoint p in points)
 			{
-				XmlElement pointNode = scene_node.OwnerDocument.CreateElement("point");
+				XmlElement pointNode = obj_node.OwnerDocument.CreateElement("point");
 				pointNode.SetAttribute("x", "" + p.pos.X);
 				pointNode.SetAttribute("y", "" + p.pos.Y);
 				pointsNode.AppendChild(pointNode);
@@ -567,18 +567,18 @@ namespace PinballEditor
 				// too. A hit there appends at the end.
 				SceneObjectPoint b = (SceneObjectPoint)points[(i+1) % num];
 
-				PointF road = MathUtil.Sub(b.pos, a.pos);
-				PointF ptCar = MathUtil.Sub(pos, a.pos);
+				PointF edge = MathUtil.Sub(b.pos, a.pos);
+				PointF to_pos = MathUtil.Sub(pos, a.pos);
 
-				float dot = MathUtil.Dot(road, ptCar);
-				float roadLen = MathUtil.Length(road);
-				float param = dot / (roadLen * roadLen);
+				float dot = MathUtil.Dot(edge, to_pos);
+				float edge_len = MathUtil.Length(edge);
+				float param = dot / (edge_len * edge_len);
 
 				// Skips clicks that project beyond either end of the edge.
 				if (param < 0 || param > 1)
 					continue;
 
-				PointF projPoint = MathUtil.Add(a.pos, MathUtil.Scale(road, param));
+				PointF projPoint = MathUtil.Add(a.pos, MathUtil.Scale(edge, param));
 				float d = MathUtil.Dist(projPoint, pos);
 				
 				if (d < distance && d <= 10)
@@ -618,7 +618,7 @@ namespace PinballEditor
 		/// Points move relative to the center, and TransformVectors ignores the matrix translation,
 		/// so the center stays fixed.
 		/// </summary>
-		public void TranformAroundCenter(Matrix mtx)
+		public void TransformAroundCenter(Matrix mtx)
 		{
 			//reverse order if flipped
 			float mirror_det = (mtx.Elements[0] * mtx.Elements[3]) - (mtx.Elements[1] * mtx.Elements[2]);

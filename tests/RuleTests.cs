@@ -107,7 +107,7 @@ namespace PinballEditor.Tests
 			float area = SignedArea(obj);
 			Matrix flip = new Matrix();
 			flip.Scale(-1, 1);
-			obj.TranformAroundCenter(flip);
+			obj.TransformAroundCenter(flip);
 			Assert.Equal(Math.Sign(area), Math.Sign(SignedArea(obj)));
 			obj.ReversePoints();
 			Assert.Equal(-Math.Sign(area), Math.Sign(SignedArea(obj)));
